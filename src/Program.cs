@@ -136,7 +136,7 @@ public static class Program
                 logging.ClearProviders();
                 logging.AddDebug();
                 logging.AddEventSourceLogger();
-                logging.AddEventLog(evl => { evl.SourceName = "BRAVEVEX EMS Capture Tools"; });
+                if (OperatingSystem.IsWindows()) logging.AddEventLog(evl => { evl.SourceName = "BRAVEVEX EMS Capture Tools"; });
             })
             .UseWindowsService(options => { options.ServiceName = ServiceName; })
             .ConfigureWebHostDefaults(webBuilder =>

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(MellaNo.ImageCaptureService.Pages.Shared.Pages_Shared__PartialStatus), @"mvc.1.0.view", @"/Pages/Shared/_PartialStatus.cshtml")]
 
 namespace MellaNo.ImageCaptureService.Pages.Shared {
     #line hidden
