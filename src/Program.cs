@@ -59,11 +59,13 @@ public static class Program
             }
             catch (System.Net.Sockets.SocketException s)
             {
-                logger.Warn($"Port {validPort} is not available.", s);
+                logger.Warn(s, $"Port {validPort} is not available.");
+                throw;
             }
             catch (IOException e)
             {
-                logger.Warn($"Port {validPort} is already in use.", e);
+                logger.Warn(e, $"Port {validPort} is already in use.");
+                throw;
             }
         }
         catch (Exception e)

@@ -49,6 +49,10 @@ public class Startup
         {
             app.UseDeveloperExceptionPage();
         }
+        else
+        {
+            app.UseExceptionHandler("/Home/Error");
+        }
 
         app.UseCors("NotificationsCorsPolicy");
         app.UseWebSockets();
@@ -69,15 +73,6 @@ public class Startup
                 options.TransportMaxBufferSize = 10 * 1024 * 1024; // set the maximum WebSocket buffer size to 10 MB
             });
         });
-
-        if (env.IsDevelopment())
-        {
-            app.UseDeveloperExceptionPage();
-        }
-        else
-        {
-            app.UseExceptionHandler("/Home/Error");
-        }
 
         app.UseStaticFiles();
     }

@@ -30,7 +30,7 @@ public static class ImageExtensions
     {
         if (_jpegCodec is null)
         {
-            var encoders = ImageCodecInfo.GetImageDecoders();
+            var encoders = ImageCodecInfo.GetImageEncoders();
             _jpegCodec = encoders.Single(codec => codec.FormatID == ImageFormat.Jpeg.Guid);
         }
 
