@@ -22,9 +22,7 @@ public class StatusController : ControllerBase
     {
         // Status is read fresh on every request and copied into a DTO, so each response is a
         // snapshot.
-        var x= new SystemStatusDto(_statusAggregatorService.SystemStatus);
-
-        return Ok(x);
+        return Ok(new SystemStatusDto(_statusAggregatorService.SystemStatus));
     }
 }
 
