@@ -116,8 +116,7 @@ public static class Program
 
         if (availabilityPorts.ContainsValue(true))
         {
-            var valid = availabilityPorts.First(o => o.Value == true);
-            return valid.Key;
+            return availabilityPorts.First(o => o.Value).Key;
         }
 
         return null;
